@@ -5,7 +5,6 @@ namespace System.Windows.Input
 
     public enum Key
     {
-        None,
         Enter,
         Escape
     }
