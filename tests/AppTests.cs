@@ -34,7 +34,8 @@ namespace Microsoft.Msn.Toolbar.Search.Tests
             Assert.Null(search.ControlRootVisual);
 
             host.Init();
-            Assert.IsType<Page>(search.ControlRootVisual);
+            search.ControlRootVisual.RaiseLoaded();
+            Assert.Equal(5, ((Page)search.ControlRootVisual).buttonHolster.Children.Count);
             Assert.IsType<DialogFlyout>(flyout.ControlRootVisual);
             Assert.Null(flyout.Tag);
 

@@ -56,9 +56,10 @@ namespace Microsoft.Msn.Toolbar.Search.Tests
             OverflowFlyout flyout = Create(host, "Images");
             Buttons(flyout)[0].button.RaiseKeyDown(Key.Enter);
             Buttons(flyout)[0].button.RaiseKeyDown(Key.Escape);
+            Assert.Equal("DispInvokeAsync(OnCloseMoreFlyout, [False])", host.Extension.Calls.Last());
+            Assert.Equal("Hidden", Flyout.State);
             WindowEvents.Instance.RaiseWindowDeactivated();
             Assert.Single(host.Extension.Calls, "DispInvokeAsync(OnCloseMoreFlyout, [False])");
-            Assert.Equal("Hidden", Flyout.State);
 
             ScriptObject script = host.Node("SearchAppOverflowFlyout", "SearchAppOverflowFlyout" + host.Extension.NodeId);
             script.Invoke("ShowOverflow", OverflowFlyout.GetXml(new List<string> { "News" }, null), 0, 0);
