@@ -516,8 +516,8 @@ namespace Microsoft.Msn.Toolbar.Search
                     break;
             }
 
-            // Every wrapper is recorded so that ResourcesLoaded can fill it in and
-            // DisposeSearchControls can clean it up.
+            // Every wrapper is recorded until DestroyControls, so that ResourcesLoaded can fill it
+            // in and DisposeSearchControls can clean it up.
             this.controls.Add(platformControlWrapper);
             return platformControlWrapper;
         }
@@ -532,8 +532,9 @@ namespace Microsoft.Msn.Toolbar.Search
             PlatformApplicationBase.StateManager.ToolbarVisible -= this.OnToolbarVisible;
 
             // Pages are cleaned up, and any first-contact flyout is closed, before the remote
-            // object and the native extension are released.
+            // object and the native extension are released. The cleaned-up wrappers are then dropped.
             this.DisposeSearchControls();
+            this.controls.Clear();
 
             if (this.searchAppRemoteObject != null)
             {

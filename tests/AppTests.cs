@@ -232,9 +232,13 @@ namespace Microsoft.Msn.Toolbar.Search.Tests
         {
             using Host host = new Host();
             host.Init();
-            Page page = host.ShowPage();
+            PlatformControlWrapper search = host.Create(ControlType.LiveSearch);
+            Page page = (Page)search.ControlRootVisual;
+            page.RaiseLoaded();
             LiveSearchVerticalButton web = Buttons(page.buttonHolster)[0];
             host.App.DestroyControls();
+            host.Init();
+            Assert.Same(page, search.ControlRootVisual);
 
             Assert.Empty(page.buttonHolster.Children);
             web.button.RaiseClick();
