@@ -1033,7 +1033,7 @@ namespace Microsoft.Msn.Toolbar.Search
             if (this.IsBrowserIE() && this.logToolbarDisabled && Logging.Current != null && SettingsConfig.Instance != null && SettingsConfig.Instance.SeaPortLoggingSettings != null)
             {
                 this.logToolbarDisabled = false;
-                Logging.Current.LogToolbarEnableDisable(this.IsBrowserIE(), (long)SettingsConfig.Instance.SeaPortLoggingSettings.ToolbarStatusLinkId, (long)0);
+                Logging.Current.LogToolbarEnableDisable(this.IsBrowserIE(), SettingsConfig.Instance.SeaPortLoggingSettings.ToolbarStatusLinkId, 0);
             }
         }
 
@@ -1051,8 +1051,8 @@ namespace Microsoft.Msn.Toolbar.Search
                 {
                     Logging.Current.LogToolbarEnableDisable(
                         this.IsBrowserIE(),
-                        (long)SettingsConfig.Instance.SeaPortLoggingSettings.ToolbarStatusLinkId,
-                        (long)4);
+                        SettingsConfig.Instance.SeaPortLoggingSettings.ToolbarStatusLinkId,
+                        4);
 
                     this.logToolbarDisabled = false;
                     // The flags are reset so that the next page load may log an enable and
@@ -1079,8 +1079,8 @@ namespace Microsoft.Msn.Toolbar.Search
                 // the browser is IE.
                 Logging.Current.LogToolbarEnableDisable(
                     this.IsBrowserIE(),
-                    (long)SettingsConfig.Instance.SeaPortLoggingSettings.ToolbarStatusLinkId,
-                    (long)3);
+                    SettingsConfig.Instance.SeaPortLoggingSettings.ToolbarStatusLinkId,
+                    3);
 
                 this.logToolbarEnabled = false;
                 this.logToolbarDisabled = true;
@@ -1101,8 +1101,8 @@ namespace Microsoft.Msn.Toolbar.Search
                     this.logToolbarEnabled = false;
                     Logging.Current.LogToolbarEnableDisable(
                         this.IsBrowserIE(),
-                        (long)SettingsConfig.Instance.SeaPortLoggingSettings.ToolbarStatusLinkId,
-                        (long)0);
+                        SettingsConfig.Instance.SeaPortLoggingSettings.ToolbarStatusLinkId,
+                        0);
                 }
             }
             catch (Exception)
@@ -1135,8 +1135,8 @@ namespace Microsoft.Msn.Toolbar.Search
                     }
 
                     Logging.Current.LogDailyPing(
-                        (long)SettingsConfig.Instance.SeaPortLoggingSettings.ToolbarStatusLinkId,
-                        (long)SettingsConfig.Instance.SeaPortLoggingSettings.DefaultEventId);
+                        SettingsConfig.Instance.SeaPortLoggingSettings.ToolbarStatusLinkId,
+                        SettingsConfig.Instance.SeaPortLoggingSettings.DefaultEventId);
                 }
             }
             catch (Exception)
