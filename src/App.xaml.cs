@@ -940,23 +940,23 @@ namespace Microsoft.Msn.Toolbar.Search
         /// </summary>
         private void DisposeSearchControls()
         {
-            foreach (PlatformControlWrapper bw in this.controls)
+            foreach (PlatformControlWrapper wrappedControl in this.controls)
             {
-                if (bw.Type == ControlType.LiveSearch)
+                if (wrappedControl.Type == ControlType.LiveSearch)
                 {
-                    Page page = bw.ControlRootVisual as Page;
+                    Page page = wrappedControl.ControlRootVisual as Page;
 
                     if (page != null)
                     {
                         page.CleanUp();
                     }
                 }
-                else if (bw.Type == ControlType.FlyoutScreen && bw.ControlRootVisual is Microsoft.Msn.Toolbar.FirstContact.DialogFlyout)
+                else if (wrappedControl.Type == ControlType.FlyoutScreen && wrappedControl.ControlRootVisual is Microsoft.Msn.Toolbar.FirstContact.DialogFlyout)
                 {
                     // Closing the first-contact flyout on teardown also clears the in-progress
                     // flag in storage. The next IsFirstContactInProgress therefore returns false.
                     this.SetFirstContactInProgress(false);
-                    Microsoft.Msn.Toolbar.FirstContact.DialogFlyout firstContactFlyout = bw.ControlRootVisual as Microsoft.Msn.Toolbar.FirstContact.DialogFlyout;
+                    Microsoft.Msn.Toolbar.FirstContact.DialogFlyout firstContactFlyout = wrappedControl.ControlRootVisual as Microsoft.Msn.Toolbar.FirstContact.DialogFlyout;
                     firstContactFlyout.ClosePopUp();
                 }
             }

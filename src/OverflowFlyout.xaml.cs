@@ -243,9 +243,9 @@ namespace Microsoft.Msn.Toolbar.Search
         {
             // The field is cleared first so SetState does not reset this same button to
             // Unhighlighted before highlighting it again.
-            Button tmp = this.lastHighlightedButton;
+            Button highlightedButton = this.lastHighlightedButton;
             this.lastHighlightedButton = null;
-            SetState(tmp, "Highlighted");
+            SetState(highlightedButton, "Highlighted");
 
             // We're re-applying the highlighted state here because the Loaded event gets
             // fired when we open the flyout by clicking on hte overflow button.
