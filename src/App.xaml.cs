@@ -711,8 +711,7 @@ namespace Microsoft.Msn.Toolbar.Search
                         {
                             try
                             {
-                                EtwTrace eventTrace = Tracing.Instance.BeginTrace("TracePerformance", "App.xaml.cs", "Loading BingRewardsClient dll.");
-                                using (eventTrace)
+                                using (EtwTrace eventTrace = Tracing.Instance.BeginTrace("TracePerformance", "App.xaml.cs", "Loading BingRewardsClient dll."))
                                 {
                                     // When rewards settings are missing or disabled, the loop
                                     // stops at the first match and the method returns false

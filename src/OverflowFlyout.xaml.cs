@@ -182,7 +182,7 @@ namespace Microsoft.Msn.Toolbar.Search
             RefreshHighlightedState();
 
             // Based on the number of buttons we will need to place the overflow flyout appropriately.
-            Flyout.MoveWindow((x), (y), ((int)this.PART_buttonStack.DesiredSize.Width + 6), ((int)this.PART_buttonStack.DesiredSize.Height + 6));
+            Flyout.MoveWindow(x, y, (int)this.PART_buttonStack.DesiredSize.Width + 6, (int)this.PART_buttonStack.DesiredSize.Height + 6);
             Flyout.Show();
         }
 
@@ -257,10 +257,8 @@ namespace Microsoft.Msn.Toolbar.Search
         {
             // Caps the measured list at 105 by 290; the window gets 6 extra pixels each way, e.g.
             // a desired 100 by 60 gives a 106 by 66 window.
-            Size MaxSize = new Size(105, 290);
-            this.PART_buttonStack.Measure(MaxSize);
-            Size actSize = this.PART_buttonStack.DesiredSize;
-            Flyout.Resize((int)actSize.Width + 6, (int)this.PART_buttonStack.DesiredSize.Height + 6);
+            this.PART_buttonStack.Measure(new Size(105, 290));
+            Flyout.Resize((int)this.PART_buttonStack.DesiredSize.Width + 6, (int)this.PART_buttonStack.DesiredSize.Height + 6);
 
             // Focus goes to the first button so key presses such as Escape reach
             // OverflowFlyout_KeyDown.
