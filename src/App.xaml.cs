@@ -809,7 +809,7 @@ namespace Microsoft.Msn.Toolbar.Search
                         bool ceipContent = string.Equals(showCEIPQuestion, "yes", StringComparison.OrdinalIgnoreCase);
                         bool wlmContent = string.Equals(showWindowsLiveMessaging, "yes", StringComparison.OrdinalIgnoreCase);
 
-                        flyout = new Microsoft.Msn.Toolbar.FirstContact.DialogFlyout(
+                        flyout = new DialogFlyout(
                             homePageContent,
                             searchContent,
                             ceipContent,
@@ -950,12 +950,12 @@ namespace Microsoft.Msn.Toolbar.Search
                         page.CleanUp();
                     }
                 }
-                else if (wrappedControl.Type == ControlType.FlyoutScreen && wrappedControl.ControlRootVisual is Microsoft.Msn.Toolbar.FirstContact.DialogFlyout)
+                else if (wrappedControl.Type == ControlType.FlyoutScreen && wrappedControl.ControlRootVisual is DialogFlyout)
                 {
                     // Closing the first-contact flyout on teardown also clears the in-progress
                     // flag in storage. The next IsFirstContactInProgress therefore returns false.
                     this.SetFirstContactInProgress(false);
-                    Microsoft.Msn.Toolbar.FirstContact.DialogFlyout firstContactFlyout = wrappedControl.ControlRootVisual as Microsoft.Msn.Toolbar.FirstContact.DialogFlyout;
+                    DialogFlyout firstContactFlyout = wrappedControl.ControlRootVisual as DialogFlyout;
                     firstContactFlyout.ClosePopUp();
                 }
             }
